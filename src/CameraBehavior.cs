@@ -29,4 +29,10 @@ public class CameraBehavior : MonoBehaviour{
 			}
 		}
 	}
+	void OnApplicationQuit(){
+		// The game is saved when Unity quits, and G.LoadGame restores it.
+		if(G.m_isGameLoaded){
+			G.m_game.SaveGame();
+		}
+	}
 }

@@ -114,7 +114,7 @@ public class CinematicPlayer{
 		}
 		G.m_device.DrawSprite(m_material,m_rc,1f);
 		// With subtitles off, no text lookup or line breaking is done.
-		if(G.m_game.m_optionSubtitle!=OPTION_SUBTITLE.NONE){
+		if(G.m_game.m_optionSubtitle!=SUBTITLE.NONE){
 			CinematicText text=m_cinematic.FindText(m_time);
 			if(text!=null){
 				List<string> lines=new List<string>();

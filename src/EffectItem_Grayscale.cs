@@ -23,7 +23,7 @@ public class EffectItem_Grayscale : EffectItem
 	{
 		// Only valid after LoadContent has created the material.
 		m_material.mainTexture = texture;
-		m_parent.DrawPasses( m_material, rc, false );
+		m_parent.DrawPasses( m_material, rc, false, -1 );
 		// Clearing the texture afterwards keeps the material from holding a reference to it
 		// between draws.
 		m_material.mainTexture = null;

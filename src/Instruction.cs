@@ -572,7 +572,7 @@ public class Instruction
 
 		int delay = (m_paramItems.Length == 1) ? 0 : Int32.Parse(m_paramItems[1]);
 
-		Delay newDelay = new Delay(Delay.CONTEXT.SCRIPT,
+		Delay newDelay = new Delay(Delay.EVENT,
 									delay / 1000.0f,
                                     m_paramItems[0]);
         scene.m_delays.Add(newDelay);
@@ -951,7 +951,7 @@ public class Instruction
         }
         else
         {
-            Delay newDelay = new Delay(Delay.CONTEXT.GOAL,
+            Delay newDelay = new Delay(Delay.GOAL,
 										delay / 1000.0f,
 										goal.m_name);
 			// The delay records both the state at scheduling time and the target index.
@@ -985,7 +985,7 @@ public class Instruction
         }
         else
         {
-            Delay newDelay = new Delay(Delay.CONTEXT.GOAL,
+            Delay newDelay = new Delay(Delay.GOAL,
 										delay / 1000.0f,
 										goal.m_name);
 			newDelay.m_iCurGoalState = goal.m_state;
@@ -1018,7 +1018,7 @@ public class Instruction
         }
         else
         {
-            Delay newDelay = new Delay(Delay.CONTEXT.GOAL,
+            Delay newDelay = new Delay(Delay.GOAL,
 										delay / 1000.0f,
 										goal.m_name);
 			newDelay.m_iCurGoalState = goal.m_state;
@@ -1048,7 +1048,7 @@ public class Instruction
         }
         else
         {
-            Delay newDelay = new Delay(Delay.CONTEXT.GOAL,
+            Delay newDelay = new Delay(Delay.GOAL,
 										delay / 1000.0f,
 										goal.m_name);
 			newDelay.m_iCurGoalState = goal.m_state;
@@ -1080,7 +1080,7 @@ public class Instruction
         }
         else
         {
-            Delay newDelay = new Delay(Delay.CONTEXT.GOAL,
+            Delay newDelay = new Delay(Delay.GOAL,
 										delay / 1000.0f,
 										goal.m_name);
 			newDelay.m_iCurGoalState = goal.m_state;

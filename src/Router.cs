@@ -1,0 +1,74 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// Finds the shortest walk between two cells of its sheet, stepping over neighbouring cells,
+/// diagonals included.
+/// </summary>
+public class Router
+{
+	public Sheet m_sheet;
+
+	public Router(Sheet sheet)
+	{
+		m_sheet = sheet;
+	}
+
+	public SceneCell FindCell(int col, int row)
+	{
+		for (int i = 0; i < m_sheet.m_cells.Length; i++)
+		{
+			if (m_sheet.m_cells[i].m_col == col && m_sheet.m_cells[i].m_row == row)
+				return m_sheet.m_cells[i];
+		}
+		return null;
+	}
+
+	/// <summary>
+	/// The cells to walk through after the start, ending on the target; null when the target is
+	/// not on the sheet or cannot be reached. The start itself need not be on the sheet.
+	/// </summary>
+	public List<SceneCell> FindPath(int colFrom, int rowFrom, int colTo, int rowTo)
+	{
+		SceneCell target = FindCell(colTo, rowTo);
+		if (target == null)
+			return null;
+
+		Dictionary<SceneCell, SceneCell> previous = new Dictionary<SceneCell, SceneCell>();
+		Queue<SceneCell> queue = new Queue<SceneCell>();
+		SceneCell start = FindCell(colFrom, rowFrom);
+		if (start == null)
+		{
+			// off the sheet: start from the neighbouring cells
+			start = new SceneCell();
+			start.m_col = colFrom;
+			start.m_row = rowFrom;
+		}
+		previous[start] = null;
+		queue.Enqueue(start);
+
+		while (queue.Count > 0)
+		{
+			SceneCell cell = queue.Dequeue();
+			if (cell == target)
+			{
+				List<SceneCell> path = new List<SceneCell>();
+				for (SceneCell c = cell; previous[c] != null; c = previous[c])
+					path.Insert(0, c);
+				return path;
+			}
+			for (int dy = -1; dy <= 1; dy++)
+			{
+				for (int dx = -1; dx <= 1; dx++)
+				{
+					SceneCell next = FindCell(cell.m_col + dx, cell.m_row + dy);
+					if (next != null && !previous.ContainsKey(next))
+					{
+						previous[next] = cell;
+						queue.Enqueue(next);
+					}
+				}
+			}
+		}
+		return null;
+	}
+}
