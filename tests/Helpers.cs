@@ -61,6 +61,14 @@ public static class TestGame
 		return RunAgain(folder, commands);
 	}
 
+	/// <summary>
+	/// A game description of example/.
+	/// </summary>
+	public static string Example(string name)
+	{
+		return File.ReadAllText(Path.Combine("..", "..", "..", "..", "example", name));
+	}
+
 	public static string Folder;
 	public static Host Host;
 
