@@ -1880,7 +1880,7 @@ public class Instruction
 		if (sceneObj == null || sceneObj.m_visible != 1)
 			return false;
 
-		SceneCell cell = sceneObj.FindCell(m_paramItems[1]);
+		SceneCell cell = (m_paramItems.Length > 1) ? sceneObj.FindCell(m_paramItems[1]) : null;
 
 		bool explicitAnim = false;
 		bool animChanged = false;

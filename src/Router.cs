@@ -6,6 +6,9 @@ using System.Collections.Generic;
 /// </summary>
 public class Router
 {
+	// straight steps first, so that a straight way is kept among the shortest ones
+	private static readonly int[,] STEPS = { { 1, 0 }, { -1, 0 }, { 0, 1 }, { 0, -1 }, { 1, 1 }, { 1, -1 }, { -1, 1 }, { -1, -1 } };
+
 	public Sheet m_sheet;
 
 	public Router(Sheet sheet)
@@ -56,16 +59,13 @@ public class Router
 					path.Insert(0, c);
 				return path;
 			}
-			for (int dy = -1; dy <= 1; dy++)
+			for (int i = 0; i < 8; i++)
 			{
-				for (int dx = -1; dx <= 1; dx++)
+				SceneCell next = FindCell(cell.m_col + STEPS[i, 0], cell.m_row + STEPS[i, 1]);
+				if (next != null && !previous.ContainsKey(next))
 				{
-					SceneCell next = FindCell(cell.m_col + dx, cell.m_row + dy);
-					if (next != null && !previous.ContainsKey(next))
-					{
-						previous[next] = cell;
-						queue.Enqueue(next);
-					}
+					previous[next] = cell;
+					queue.Enqueue(next);
 				}
 			}
 		}

@@ -397,12 +397,13 @@ public class SceneObj
 			UpdatePath();
 		}
 
-		// a post plays its anim to the given frame, or to its end, then raises POST
+		// a post plays its anim to the given frame, or to its end, then raises POST; without an
+		// anim it raises POST at once
 		if (m_message != null && m_message.m_state == 2 && m_walk.Count == 0)
 		{
 			AnimDir dir = GetCurDir();
 			int count = (dir == null) ? 0 : dir.GetFrameCount();
-			bool done = (m_message.m_frame >= 0 && m_message.m_frame < count) ? (m_iFrame == m_message.m_frame) : (count == 0 || m_animEnded || m_animLooped);
+			bool done = (m_message.m_anim == null) || ((m_message.m_frame >= 0 && m_message.m_frame < count) ? (m_iFrame == m_message.m_frame) : (count == 0 || m_animEnded || m_animLooped));
 			if (done)
 			{
 				Message message = m_message;
