@@ -554,13 +554,13 @@ public class Game
 		scene.OnClick();
 		if (playerObj != null && GetScene() == scene)
 			playerObj.WalkTo(scene.ToDocCoordsX(x), scene.ToDocCoordsY(y), null);
-		// without a player that scrolls, the click scrolls the view toward its side
+		// a player who walks takes the view along; else the view scrolls toward the click's side
 		if (scene.m_hasScrolling)
 		{
-			if (player != null && player.m_hasScroll)
+			if (playerObj != null && playerObj.m_walk.Count > 0)
 				scene.RevertScroll();
 			else
-				scene.StartScroll(scene.ToDocCoordsX(x), x < m_rcView.width / 2);
+				scene.StartScroll(scene.ToDocCoordsX(x), x >= m_rcView.width / 2);
 		}
 	}
 
