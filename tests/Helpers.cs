@@ -57,6 +57,13 @@ public static class TestGame
 		string folder = Path.Combine(Path.GetTempPath(), "adventure-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(folder);
 		File.WriteAllText(Path.Combine(folder, "game.json"), json);
+		// the example's sounds and videos lie beside the description
+		foreach (string media in new[] { "sounds", "videos" })
+		{
+			Directory.CreateDirectory(Path.Combine(folder, media));
+			foreach (string file in Directory.GetFiles(Path.Combine("..", "..", "..", "..", "example", media)))
+				File.Copy(file, Path.Combine(folder, media, Path.GetFileName(file)));
+		}
 		Editor.Build(Path.Combine(folder, "game.json"), folder);
 		return RunAgain(folder, commands);
 	}

@@ -1,6 +1,7 @@
 // Stands in for the authoring editor of the games, which is not here: it turns a readable JSON
 // description of a game into game.dat and graphics.dat, in the layout Game.LoadContent reads.
-// Images and masks are appended to graphics.dat and their offsets written (0 means none).
+// Images and masks are appended to graphics.dat and their offsets written (0 means none); the
+// folders sounds/ and videos/ beside the description are copied beside game.dat.
 // Usage: Editor GAME.json OUTPUT_FOLDER
 using System;
 using System.Collections.Generic;
@@ -42,6 +43,15 @@ public static class Editor
 		Directory.CreateDirectory(outputFolder);
 		// a savegame follows the layout of the game it was written for
 		File.Delete(Path.Combine(outputFolder, "savegame.dat"));
+		// the sound and video files beside the description go with the game
+		foreach (string folder in new[] { "sounds", "videos" })
+		{
+			if (!Directory.Exists(Path.Combine(s_folder, folder)) || Path.GetFullPath(outputFolder) == s_folder)
+				continue;
+			Directory.CreateDirectory(Path.Combine(outputFolder, folder));
+			foreach (string file in Directory.GetFiles(Path.Combine(s_folder, folder)))
+				File.Copy(file, Path.Combine(outputFolder, folder, Path.GetFileName(file)), true);
+		}
 		using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(jsonPath), new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true }))
 		using (s_game = new BinaryWriter(File.Create(Path.Combine(outputFolder, "game.dat"))))
 		using (s_pack = new BinaryWriter(File.Create(Path.Combine(outputFolder, "graphics.dat"))))
