@@ -357,7 +357,7 @@ public class Game
 		if (m_currentSceneSong == null)
 			return;
 		m_songStopAtEnd = false;
-		m_songVolumeFrom = m_currentSceneSong.m_audioSource.volume;
+		m_songVolumeFrom = m_currentSceneSong.m_volume;
 		m_songVolumeTo = volume;
 		m_songVolumeTime = 0f;
 		m_songVolumeDuration = time;
