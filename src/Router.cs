@@ -10,20 +10,24 @@ public class Router
 	private static readonly int[,] STEPS = { { 1, 0 }, { -1, 0 }, { 0, 1 }, { 0, -1 }, { 1, 1 }, { 1, -1 }, { -1, 1 }, { -1, -1 } };
 
 	public Sheet m_sheet;
+	private Dictionary<long, SceneCell> m_cellsByPlace = new Dictionary<long, SceneCell>();
 
 	public Router(Sheet sheet)
 	{
 		m_sheet = sheet;
+		for (int i = 0; i < sheet.m_cells.Length; i++)
+			m_cellsByPlace.TryAdd(Place(sheet.m_cells[i].m_col, sheet.m_cells[i].m_row), sheet.m_cells[i]);
+	}
+
+	private static long Place(int col, int row)
+	{
+		return ((long)col << 32) | (uint)row;
 	}
 
 	public SceneCell FindCell(int col, int row)
 	{
-		for (int i = 0; i < m_sheet.m_cells.Length; i++)
-		{
-			if (m_sheet.m_cells[i].m_col == col && m_sheet.m_cells[i].m_row == row)
-				return m_sheet.m_cells[i];
-		}
-		return null;
+		SceneCell cell;
+		return m_cellsByPlace.TryGetValue(Place(col, row), out cell) ? cell : null;
 	}
 
 	/// <summary>

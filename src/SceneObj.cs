@@ -305,20 +305,7 @@ public class SceneObj
 
 	public void Begin(Asset asset)
 	{
-		for (int i = 0; i < m_obj.m_anims.Length; i++)
-		{
-			for (int j = 0; j < m_obj.m_anims[i].m_sprites.Count; j++)
-				m_obj.m_anims[i].m_sprites[j].Begin(asset);
-			for (int d = 0; d < AnimDir.COUNT; d++)
-			{
-				Frame[] frames = m_obj.m_anims[i].m_dirs[d].m_frames;
-				for (int f = 0; f < frames.Length; f++)
-				{
-					if (frames[f].m_mask != null)
-						frames[f].m_mask.Begin(asset);
-				}
-			}
-		}
+		LoadArt(asset, true);
 		m_walk.Clear();
 		m_eventCell = null;
 		UpdateRect();
@@ -334,16 +321,33 @@ public class SceneObj
 		m_sayText = string.Empty;
 		if (nextScene != null && nextScene.FindObject(m_obj) != null)
 			return;
+		LoadArt(null, false);
+	}
+
+	/// <summary>
+	/// Begins (load) or ends every sprite and mask of the object's anims.
+	/// </summary>
+	private void LoadArt(Asset asset, bool load)
+	{
 		for (int i = 0; i < m_obj.m_anims.Length; i++)
 		{
 			for (int j = 0; j < m_obj.m_anims[i].m_sprites.Count; j++)
-				m_obj.m_anims[i].m_sprites[j].End();
+			{
+				if (load)
+					m_obj.m_anims[i].m_sprites[j].Begin(asset);
+				else
+					m_obj.m_anims[i].m_sprites[j].End();
+			}
 			for (int d = 0; d < AnimDir.COUNT; d++)
 			{
 				Frame[] frames = m_obj.m_anims[i].m_dirs[d].m_frames;
 				for (int f = 0; f < frames.Length; f++)
 				{
-					if (frames[f].m_mask != null)
+					if (frames[f].m_mask == null)
+						continue;
+					if (load)
+						frames[f].m_mask.Begin(asset);
+					else
 						frames[f].m_mask.End();
 				}
 			}
@@ -544,14 +548,14 @@ public class SceneObj
 		List<Point> offsets = new List<Point>();
 		G.BreakText(lines, breaks, rcs, offsets, m_sayText, G.m_game.m_font, rcView.width / 2);
 		int height = lines.Count * G.m_game.m_font.m_cellHeight;
-		int top = (GetCurFrame() == null) ? rcView.height - height - 20 : m_rcTrim.y - height;
+		bool overHead = GetCurFrame() != null;
+		int top = overHead ? m_rcTrim.y - height : rcView.height - height - 20;
 		if (top < 0)
 			top = 0;
 		for (int i = 0; i < lines.Count; i++)
 		{
-			int x = Math.Max(0, Math.Min(m_rcTrim.Center().x - rcs[i].width / 2, rcView.width - rcs[i].width));
-			if (GetCurFrame() == null)
-				x = rcView.width / 2 - rcs[i].width / 2;
+			int x = overHead ? Math.Max(0, Math.Min(m_rcTrim.Center().x - rcs[i].width / 2, rcView.width - rcs[i].width))
+				: rcView.width / 2 - rcs[i].width / 2;
 			G.m_game.m_font.Draw(lines[i], x, top + offsets[i].y, Color.white);
 		}
 	}
