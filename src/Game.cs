@@ -470,8 +470,8 @@ public class Game
 	}
 
 	/// <summary>
-	/// A click, in view pixels: the inventory bar, then an object, a label, a door, else the
-	/// scene itself, where the player walks.
+	/// A click, in view pixels: the inventory bar, then a forward label, an object, a back label,
+	/// a door, else the scene itself, where the player walks.
 	/// </summary>
 	public void OnClick(int x, int y)
 	{
@@ -497,10 +497,17 @@ public class Game
 		}
 		m_barVisible = false;
 
-		SceneObj sceneObj = scene.HitTestObject(x, y, true);
+		// the scene is drawn zoomed: the tests take the unzoomed point under the click
+		int xDoc = scene.ToZoomDocCoordsX(x);
+		int yDoc = scene.ToZoomDocCoordsY(y);
+		int xView = scene.ToViewCoordsX(xDoc);
+		int yView = scene.ToViewCoordsY(yDoc);
+
+		SceneLabel label = scene.HitTestLabel(xView, yView, true);
+		SceneObj sceneObj = (label == null) ? scene.HitTestObject(xView, yView, true) : null;
 		if (sceneObj != null)
 		{
-			SubObj subObj = scene.HitTestSubObject(sceneObj, x, y);
+			SubObj subObj = scene.HitTestSubObject(sceneObj, xView, yView);
 			if (m_cursorObj != null)
 			{
 				m_lastEventSubObj = subObj;
@@ -529,9 +536,8 @@ public class Game
 			return;
 		}
 
-		SceneLabel label = scene.HitTestLabel(x, y, true);
 		if (label == null)
-			label = scene.HitTestLabel(x, y, false);
+			label = scene.HitTestLabel(xView, yView, false);
 		if (label != null)
 		{
 			Obj item = m_cursorObj;
@@ -543,9 +549,10 @@ public class Game
 			return;
 		}
 
-		SceneDoor door = scene.HitTestDoor(x, y);
+		SceneDoor door = scene.HitTestDoor(xView, yView);
 		if (door != null)
 		{
+			m_cursorObj = null;
 			scene.OnDoor(door);
 			return;
 		}
@@ -553,14 +560,14 @@ public class Game
 		m_cursorObj = null;
 		scene.OnClick();
 		if (playerObj != null && GetScene() == scene)
-			playerObj.WalkTo(scene.ToDocCoordsX(x), scene.ToDocCoordsY(y), null);
+			playerObj.WalkTo(xDoc, yDoc, null);
 		// a player who walks takes the view along; else the view scrolls toward the click's side
 		if (scene.m_hasScrolling)
 		{
 			if (playerObj != null && playerObj.m_walk.Count > 0)
 				scene.RevertScroll();
 			else
-				scene.StartScroll(scene.ToDocCoordsX(x), x >= m_rcView.width / 2);
+				scene.StartScroll(xDoc, x >= m_rcView.width / 2);
 		}
 	}
 

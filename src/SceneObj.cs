@@ -151,7 +151,7 @@ public class SceneObj
 	public SceneCell FindCell(string name)
 	{
 		Sheet sheet = GetSheet();
-		if (sheet == null)
+		if (sheet == null || name == string.Empty)
 			return null;
 		for (int i = 0; i < sheet.m_cells.Length; i++)
 		{
@@ -235,9 +235,10 @@ public class SceneObj
 	}
 
 	/// <summary>
-	/// Moves toward x, y (pixels) at the given speeds; true once there.
+	/// Moves toward x, y (pixels) at the given speeds for the given time; true once there, with
+	/// the time left after arriving.
 	/// </summary>
-	private bool MoveTo(int x, int y, float speedX, float speedY)
+	private bool MoveTo(int x, int y, float speedX, float speedY, ref float time)
 	{
 		int dx = x * 1000 - m_x1K;
 		int dy = y * 1000 - m_y1K;
@@ -248,16 +249,19 @@ public class SceneObj
 			SetCurDir(DirFromVector(dx, dy));
 		}
 		float speed = Mathf.Sqrt(Mathf.Pow(speedX * Mathf.Cos(m_angleWalk), 2) + Mathf.Pow(speedY * Mathf.Sin(m_angleWalk), 2));
-		float step = speed * 1000f * G.m_game.m_elapsed;
+		float step = speed * 1000f * time;
 		if (step >= distance)
 		{
 			m_x1K = x * 1000;
 			m_y1K = y * 1000;
+			if (step > 0f)
+				time -= time * distance / step;
 		}
 		else
 		{
 			m_x1K += (int)(dx * step / distance);
 			m_y1K += (int)(dy * step / distance);
+			time = 0f;
 		}
 		UpdateEventCell();
 		return m_x1K == x * 1000 && m_y1K == y * 1000;
@@ -389,11 +393,16 @@ public class SceneObj
 
 		if (m_walk.Count > 0)
 		{
-			if (MoveTo(m_walk[0].x, m_walk[0].y, m_speedX * m_scale, m_speedY * m_scale))
+			// the time left at a point goes on toward the next one
+			float time = G.m_game.m_elapsed;
+			while (m_walk.Count > 0 && MoveTo(m_walk[0].x, m_walk[0].y, m_speedX * m_scale, m_speedY * m_scale, ref time))
 			{
 				m_walk.RemoveAt(0);
 				if (m_walk.Count == 0)
+				{
 					Arrive();
+					break;
+				}
 			}
 		}
 		else if (m_pathStarted)
@@ -496,7 +505,8 @@ public class SceneObj
 		Spot to = path.m_spots[next];
 		if (m_anim == null || m_anim.m_name != m_defaultWalkAnim)
 			SetCurAnim(m_defaultWalkAnim);
-		if (MoveTo(to.m_x, to.m_y, from.m_speed, from.m_speed))
+		float time = G.m_game.m_elapsed;
+		if (MoveTo(to.m_x, to.m_y, from.m_speed, from.m_speed, ref time))
 		{
 			path.m_index = next;
 			path.m_pauseTime = 0f;

@@ -67,4 +67,24 @@ public class ClickTests
 		TestGame.Host.Click(620, 470);
 		Assert.True(G.m_game.m_barVisible);
 	}
+
+	[Fact]
+	public void ForwardLabelsComeBeforeObjectsAndADoorDropsTheItem()
+	{
+		Assert.Equal("the sign over the clerk", Run("click 500 355")[1]);
+		Run("click 295 290", "click 620 470", "click 20 460", "click 220 120");
+		Assert.Null(G.m_game.m_cursorObj);
+	}
+
+	[Fact]
+	public void ClicksInAZoomedSceneHitWhatIsDrawn()
+	{
+		// at zoom 2 the view shows the scene's middle, twice as large
+		string json = TestGame.Example("clicks.json").Replace("\"speed\": [300, 200],", "\"speed\": [300, 200], \"zoom\": [200, 200],");
+		Assert.Equal(new[] { "ann plays", "a click on the floor", "key selected", "ann has the key", "a click on the floor" },
+			TestGame.Alerts(TestGame.Run(json, "click 295 290", "click 270 340", "click 320 400", "wait 2")));
+		SceneObj ann = G.m_game.GetPlayer().m_sceneObj;
+		Assert.Equal(320, ann.GetX());
+		Assert.Equal(320, ann.GetY());
+	}
 }

@@ -101,4 +101,24 @@ public class ObjectTests
 		Assert.Equal(string.Empty, yard.FindObject("cat").m_flag);
 		Assert.Equal("STOP", yard.FindObject("cat").GetCurAnim().m_name);
 	}
+
+	[Fact]
+	public void AWalkKeepsItsSpeedOverEveryCell()
+	{
+		TestGame.Run(TestGame.Example("objects.json"), "wait 6");
+		SceneObj hero = Find("hero");
+		hero.WalkTo(104, 408, null);						// from the door, at 300 * 0.925 px a second
+		TestGame.Host.Wait(1.2f);
+		Assert.InRange(hero.GetX(), 488 - 338, 488 - 328);
+	}
+
+	[Fact]
+	public void APostWithAnEmptyCellNamePlaysInPlace()
+	{
+		TestGame.Run(TestGame.Example("objects.json"), "wait 6");
+		Script post = TestGame.Script(TestGame.Ins("post", "waved", "", "WAVE", "FRONT", "2"));
+		post.m_instructions[0].m_paramObjects = new[] { "hero" };
+		post.Run();
+		Assert.Equal("WAVE", Find("hero").GetCurAnim().m_name);
+	}
 }
