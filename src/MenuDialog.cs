@@ -124,7 +124,8 @@ public class MenuDialog : Menu
 			if (sentence.m_children[i].m_choice && sentence.m_children[i].m_curVisible)
 				m_choices.Add(sentence.m_children[i]);
 		}
-		for (int i = 0; m_choices.Count == 0 && m_dialog.m_defaultIfEmptyIDs != null && i < m_dialog.m_defaultIfEmptyIDs.Length; i++)
+		bool noChoice = (m_choices.Count == 0);
+		for (int i = 0; noChoice && m_dialog.m_defaultIfEmptyIDs != null && i < m_dialog.m_defaultIfEmptyIDs.Length; i++)
 		{
 			Sentence other = m_dialog.FindSentence(m_dialog.m_defaultIfEmptyIDs[i]);
 			if (other != null && other.m_curVisible)

@@ -178,6 +178,7 @@ public class Scene
 			G.m_game.m_sceneSong.m_name = m_song;
 			G.m_game.m_sceneSong.PrePlay(1f);
 			G.m_game.m_currentSceneSong = G.m_game.m_sceneSong;
+			G.m_game.m_songVolumeDuration = 0f;		// it starts at its own volume, with no ramp
 		}
 
 		if (m_curPostEffect != null)
@@ -316,11 +317,12 @@ public class Scene
 
 		m_voiceOverObj.End(nextScene);
 
-		// The shared scene song is stopped only when this scene set one in Begin.
+		// The shared scene song, or a song played in its place, is stopped only when this scene
+		// set one in Begin.
 		if (m_song != String.Empty)
 		{
 			G.m_game.m_sceneSong.Stop();
-			G.m_game.m_currentSceneSong = null;
+			G.m_game.StopCurrentSong(0f);
 		}
 	}
 

@@ -39,6 +39,7 @@ public class Sound
 		if (error != string.Empty)
 		{
 			G.m_game.Log("sound " + m_name + ": " + error);
+			m_audioSource.clip = null;			// nothing plays, not an older clip
 			return;
 		}
 		if (www != null)

@@ -76,4 +76,16 @@ public class DialogTests
 		Assert.False(shown.m_curVisible);
 		Assert.False(a.m_visited);
 	}
+
+	[Fact]
+	public void WithNoChoiceLeftEveryVisibleDefaultIsOffered()
+	{
+		TestGame.Run(TestGame.Example("dialogs.json"));
+		G.m_game.ShowDialog("quick", 4);						// no choice follows "Nothing."
+		TestGame.Host.Click(320, 240);
+		MenuDialog menu = G.m_game.m_menuDialog;
+		Assert.Equal(2, menu.m_choices.Count);
+		TestGame.Host.Click(50, 455);
+		Assert.Equal(3, menu.m_sentence.m_id);
+	}
 }

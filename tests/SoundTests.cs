@@ -65,4 +65,36 @@ public class SoundTests
 			camera.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(camera, null);
 		Assert.Equal(fadeTime, G.m_game.m_scenes[0].m_delays[0].m_elapsed);
 	}
+
+	[Fact]
+	public void AJumpStopsTheSongPlayedInTheSceneSongsPlace()
+	{
+		TestGame.Run(TestGame.Example("sounds.json"), "wait 0.2");
+		G.m_game.ChangeScene("tower", true);
+		TestGame.Host.Wait(0.2f);
+		Assert.False(G.m_game.FindSound("song.wav").m_audioSource.isPlaying);
+		Assert.True(G.m_game.m_sceneSong.m_audioSource.isPlaying);
+	}
+
+	[Fact]
+	public void ASceneSongStartsAtItsOwnVolumeDuringARamp()
+	{
+		TestGame.Run(TestGame.Example("sounds.json"), "wait 0.2");
+		G.m_game.ChangeScene("cellar", true);					// it fades a song in and jumps to the tower
+		TestGame.Host.Wait(0.3f);
+		Assert.Equal("tower", G.m_game.GetScene().m_uid);
+		Assert.Equal(1f, G.m_game.m_sceneSong.m_audioSource.volume);
+	}
+
+	[Fact]
+	public void ACinematicWhoseAudioFailsToLoadPlaysNoOlderClip()
+	{
+		TestGame.Run(TestGame.Example("sounds.json"), "wait 2.2");	// the intro plays song.wav
+		Box box = new Box();
+		box.m_cinematic = "mute";
+		G.m_game.m_cinematicPlayer.PrePlay(box);
+		TestGame.Host.Wait(0.2f);
+		Assert.True(G.m_game.m_cinematicPlayer.IsActive());
+		Assert.False(G.m_game.m_cinematicPlayer.m_sound.m_audioSource.isPlaying);
+	}
 }
