@@ -1189,7 +1189,7 @@ public class Game
 		string barPlayers = asset.ReadString();
 		m_barPlayers = (barPlayers == string.Empty) ? new string[0] : barPlayers.Split(',');
 		string sceneUid = asset.ReadString();
-		int iOldScene = Int32.Parse(asset.ReadString());
+		m_iOldScene = Int32.Parse(asset.ReadString());		// before ENTER, which may ask for it
 		for (int i = 0; i < m_scenes.Length; i++)
 			m_scenes[i].DeserializeSavegame(asset);
 		for (int i = 0; i < m_dialogs.Length; i++)
@@ -1197,6 +1197,5 @@ public class Game
 
 		ChangePlayer(playerUid);
 		ChangeScene(sceneUid, true);
-		m_iOldScene = iOldScene;
 	}
 }

@@ -1242,15 +1242,14 @@ public class Scene
 							m_masks[i].SetVisible(false);
 						}
 					}
-					// The alpha is written only during a fade; once the direction is 0 the last
-					// colour on each sprite material stays.
-					for (int j = 0; j < m_masks[i].GetCount(); j++)
-					{
-						// set opacity
-						m_masks[i].m_sprites[j].m_material.color = new Color(1f, 1f, 1f,
-							G.Interp(G.Clamp(interpTime), 0f, 1f, true, true)
-						);
-					}
+				}
+				// The alpha is written on every frame, so a mask that no fade runs on is opaque.
+				for (int j = 0; j < m_masks[i].GetCount(); j++)
+				{
+					// set opacity
+					m_masks[i].m_sprites[j].m_material.color = new Color(1f, 1f, 1f,
+						G.Interp(G.Clamp(interpTime), 0f, 1f, true, true)
+					);
 				}
 				Rectangle rcMask = rcBg;
 				rcMask.height = m_rc.height;

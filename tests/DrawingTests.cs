@@ -38,6 +38,12 @@ public class DrawingTests
 		TestGame.Host.Wait(0.4f);
 		Assert.Equal(1f, wide.m_masks[1].m_sprites[0].m_material.color.a);
 		Assert.Equal(0f, wide.m_fadeMaskDirs[1]);
+
+		Script show = TestGame.Script(TestGame.Ins("showSceneMask", "A"));	// no fade after the fade-out
+		show.m_instructions[0].m_paramScenes = new[] { "wide" };
+		show.Run();
+		TestGame.Host.Frame();
+		Assert.Equal(1f, wide.m_masks[0].m_sprites[0].m_material.color.a);
 	}
 
 	[Fact]

@@ -9,6 +9,11 @@ using Xunit;
 
 public static class TestGame
 {
+	static TestGame()
+	{
+		Host.s_rethrow = true;			// a test fails when the game throws
+	}
+
 	/// <summary>
 	/// A bare game in memory, with its languages and nothing loaded.
 	/// </summary>

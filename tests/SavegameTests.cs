@@ -11,7 +11,7 @@ public class SavegameTests
 		Assert.True(File.Exists(Path.Combine(TestGame.Folder, "savegame.dat")));
 
 		string output = TestGame.RunAgain(TestGame.Folder, "wait 0.1");
-		Assert.Equal(new[] { "back in the attic", "the variable is kept", "ann still has the lamp", "the note was read" },
+		Assert.Equal(new[] { "back in the attic", "the variable is kept", "ann still has the lamp", "the note was read", "it came from home" },
 			TestGame.Alerts(output));
 		Game game = G.m_game;
 		Assert.Equal("attic", game.GetScene().m_uid);

@@ -14,6 +14,8 @@ public class Host
 	public const float FRAME = 1f / 30f;
 
 	public MonoBehaviour[] m_behaviours;
+	// as Unity does, what a behaviour throws is logged and the game goes on; the tests rethrow it
+	public static bool s_rethrow;
 
 	public Host(string content, string save)
 	{
@@ -42,7 +44,9 @@ public class Host
 			}
 			catch (TargetInvocationException e)
 			{
-				ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+				if (s_rethrow)
+					ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+				Console.Error.WriteLine(e.InnerException);
 			}
 		}
 	}
