@@ -175,6 +175,7 @@ public class Scene
 
 		if (m_song != String.Empty)
 		{
+			G.m_game.StopCurrentSong(0f);		// the song played before it stops
 			G.m_game.m_sceneSong.m_name = m_song;
 			G.m_game.m_sceneSong.PrePlay(1f);
 			G.m_game.m_currentSceneSong = G.m_game.m_sceneSong;

@@ -84,6 +84,8 @@ public class SoundTests
 		TestGame.Host.Wait(0.3f);
 		Assert.Equal("tower", G.m_game.GetScene().m_uid);
 		Assert.Equal(1f, G.m_game.m_sceneSong.m_audioSource.volume);
+		Assert.False(G.m_game.FindSound("song.wav").m_audioSource.isPlaying);
+		Assert.True(G.m_game.m_sceneSong.m_audioSource.isPlaying);
 	}
 
 	[Fact]
