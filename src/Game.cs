@@ -385,6 +385,7 @@ public class Game
 			m_sounds[i].Stop();
 		m_sceneSong.Stop();
 		m_currentSceneSong = null;
+		m_songVolumeDuration = 0f;
 	}
 
 	// ---- frame --------------------------------------------------------------------------------

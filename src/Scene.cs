@@ -175,11 +175,10 @@ public class Scene
 
 		if (m_song != String.Empty)
 		{
-			G.m_game.StopCurrentSong(0f);		// the song played before it stops
+			G.m_game.StopCurrentSong(0f);		// the song played before it stops, and its ramp ends
 			G.m_game.m_sceneSong.m_name = m_song;
 			G.m_game.m_sceneSong.PrePlay(1f);
 			G.m_game.m_currentSceneSong = G.m_game.m_sceneSong;
-			G.m_game.m_songVolumeDuration = 0f;		// it starts at its own volume, with no ramp
 		}
 
 		if (m_curPostEffect != null)
