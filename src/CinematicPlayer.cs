@@ -123,9 +123,9 @@ public class CinematicPlayer{
 				List<Point> offsets=new List<Point>();
 				G.BreakText(lines,breaks,rcs,offsets,text.m_text,G.m_game.m_font,G.m_game.m_rcView.width);
 				for(int i=0;i<lines.Count;i++){
-					// Each broken line is centred horizontally in the view.
+					// Each broken line is centred horizontally; the last ends 20 pixels above the view bottom.
 					int x=G.m_game.m_rcView.width/2-rcs[i].width/2;
-					int y=G.m_game.m_rcView.height-rcs[i].height-20;
+					int y=G.m_game.m_rcView.height-(lines.Count-i)*rcs[i].height-20;
 					G.m_game.m_font.Draw(lines[i],x,y,Color.white);
 				}
 			}

@@ -16,6 +16,7 @@ public class EffectItem_Grayscale : EffectItem
 	}
 	public override void UnloadContent()
 	{
+		Object.Destroy( m_material );
 		m_material = null;
 		base.UnloadContent();
 	}

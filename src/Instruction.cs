@@ -495,7 +495,7 @@ public class Instruction
     /// </summary>
     public bool FuncIsScene()
     {
-        if (m_paramScenes.Length > 1 || G.m_game.m_iScene == -1)
+        if (m_paramScenes.Length < 1 || G.m_game.m_iScene == -1)
             return false;
 
         for (int i1 = 0; i1 < m_paramScenes.Length; i1++)
@@ -511,7 +511,7 @@ public class Instruction
     /// </summary>
     public bool FuncIsOldScene()
     {
-        if (m_paramScenes.Length > 1 || G.m_game.m_iOldScene == -1)
+        if (m_paramScenes.Length < 1 || G.m_game.m_iOldScene == -1)
             return false;
 
         for (int i1 = 0; i1 < m_paramScenes.Length; i1++)
@@ -586,7 +586,7 @@ public class Instruction
     /// </summary>
     public bool FuncFade()
     {
-        if (m_paramItems.Length > 2)
+        if (m_paramItems.Length < 1 || m_paramItems.Length > 2)
             return false;
 
         float duration = (m_paramItems.Length == 1) ? 2000 : Int32.Parse(m_paramItems[1]);
@@ -1099,7 +1099,7 @@ public class Instruction
 	public bool FuncIsState()
 	{
 		Scene scene = G.m_game.GetScene();
-        if (scene == null)
+        if (scene == null || m_paramItems.Length < 1)
             return false;
 
 		Goal goal = (m_paramItems[0].Length == 0) ? null : scene.FindGoal(m_paramItems[0]);
@@ -1870,7 +1870,7 @@ public class Instruction
 	public bool FuncPost()
 	{
 		if (m_paramObjects.Length != 1 || m_paramItems.Length < 1 || m_paramItems.Length > 5)
-			return true;
+			return false;
 
 		Scene scene = G.m_game.GetScene();
 		if (scene == null)

@@ -898,6 +898,7 @@ public class Scene
 				for (int j = i; j > iNew; j--)
 				{
 					m_sortedObjects[j] = m_sortedObjects[j - 1];
+					m_sortedObjects[j].m_zindex = j;
 				}
 			}
 
@@ -1164,8 +1165,8 @@ public class Scene
 		int x = rcBg.x;
 		// Fraction of the scroll range already used, 0 at the left edge and 1 at the right; a
 		// layer with speed 0 uses it to stretch its own extra width over the same range. When the
-		// scene does not scroll, m_rcAll.width equals m_rc.width and the divisor is zero.
-		float scrollBar = (float)m_scroll / (float)(m_rcAll.width - m_rc.width);
+		// scene does not scroll, m_rcAll.width equals m_rc.width and the fraction stays 0.
+		float scrollBar = m_hasScrolling ? (float)m_scroll / (float)(m_rcAll.width - m_rc.width) : 0f;
 
 		// draw backgrounds
 		for (int i = 1; i >= 0; --i)

@@ -120,5 +120,10 @@ public class ObjectTests
 		post.m_instructions[0].m_paramObjects = new[] { "hero" };
 		post.Run();
 		Assert.Equal("WAVE", Find("hero").GetCurAnim().m_name);
+
+		Instruction named = TestGame.Ins("post", "nodded");		// the post name alone
+		named.m_paramObjects = new[] { "hero" };
+		Assert.True(named.Run());
+		Assert.Equal("nodded", Find("hero").m_message.m_post);
 	}
 }

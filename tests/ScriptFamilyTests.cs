@@ -35,12 +35,12 @@ public class ScriptFamilyTests
 	public void ScenesJumpFadeAndRaiseTheirEvents()
 	{
 		string output = TestGame.Run(TestGame.Example("scenes.json"), "wait 1.3");
-		Assert.Equal(new[] { "entered the office", "isScene takes one scene", "full black: dusk" }, TestGame.Alerts(output));
+		Assert.Equal(new[] { "entered the office", "isScene takes a list", "full black: dusk" }, TestGame.Alerts(output));
 		Assert.Equal(1, G.m_game.m_fade);						// the jump's fade is on its way to black
 		Assert.Equal("office", G.m_game.GetScene().m_uid);
 
 		output = TestGame.Run(TestGame.Example("scenes.json"), "wait 2.5");
-		Assert.Equal(new[] { "entered the office", "isScene takes one scene", "full black: dusk", "leaving the office",
+		Assert.Equal(new[] { "entered the office", "isScene takes a list", "full black: dusk", "leaving the office",
 			"on the street", "came from the office", "back in the office from the street" }, TestGame.Alerts(output));
 		Assert.Equal("street", G.m_game.m_scenes[G.m_game.m_iOldScene].m_uid);
 	}

@@ -17,7 +17,7 @@ public class StartTests
 	public void AScriptErrorIsLoggedAndTheGameGoesOn()
 	{
 		string json = TestGame.Example("game.json").Replace("\"delay leave 1000\"", "\"delay oops 500\", \"delay leave 1000\"")
-			.Replace("[ \"jump s:garden\" ] }", "[ \"jump s:garden\" ] }, { \"type\": \"DELAY\", \"p1\": \"oops\", \"script\": [ \"fade\" ] }");
+			.Replace("[ \"jump s:garden\" ] }", "[ \"jump s:garden\" ] }, { \"type\": \"DELAY\", \"p1\": \"oops\", \"script\": [ \"fade dusk soon\" ] }");
 		TextWriter old = Console.Error;
 		StringWriter error = new StringWriter();
 		Console.SetError(error);
@@ -31,6 +31,6 @@ public class StartTests
 			Host.s_rethrow = true;
 			Console.SetError(old);
 		}
-		Assert.Contains("IndexOutOfRangeException", error.ToString());
+		Assert.Contains("FormatException", error.ToString());
 	}
 }

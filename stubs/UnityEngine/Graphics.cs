@@ -51,7 +51,15 @@ namespace UnityEngine
 		}
 	}
 
-	public class Material
+	public class Object
+	{
+		// There is no native object to release.
+		public static void Destroy(Object obj)
+		{
+		}
+	}
+
+	public class Material : Object
 	{
 		public Shader shader;
 		public Color color = Color.white;
