@@ -786,27 +786,27 @@ public class Scene
 
 	public void OnClick()
 	{
-		CallEvents(13, m_uid, String.Empty);
+		CallEvents(UserEvent.CLICK, m_uid, String.Empty);
 	}
 
 	public void OnLabel(SceneLabel label)
 	{
-		CallEvents(3, label.m_name, String.Empty);
+		CallEvents(UserEvent.LABEL, label.m_name, String.Empty);
 	}
 
 	public void OnUseLabel(Obj obj, SceneLabel label)
 	{
-		CallEvents(6, obj.m_uid, label.m_name);
+		CallEvents(UserEvent.USELABEL, obj.m_uid, label.m_name);
 	}
 
 	public void OnDoor(SceneDoor door)
 	{
-		CallEvents(4, door.m_name, String.Empty);
+		CallEvents(UserEvent.DOOR, door.m_name, String.Empty);
 	}
 
 	public void OnPost(Obj obj, string name)
 	{
-		CallEvents(10, obj.m_uid, name);
+		CallEvents(UserEvent.POST, obj.m_uid, name);
 	}
 
 	// call the user event based on its name
@@ -1020,23 +1020,23 @@ public class Scene
 
 				difEndTime *= 0.7f;
 
-				int CenterScroll = CalcCenterScroll(player.m_sceneObj.GetX());
-				if (m_scroll < CenterScroll)
+				int centerScroll = CalcCenterScroll(player.m_sceneObj.GetX());
+				if (m_scroll < centerScroll)
 				{
 					// move scroll to right or forward
 					m_scroll += (int)(difEndTime * G.m_game.m_elapsed);
-					if (m_scroll > CenterScroll)
+					if (m_scroll > centerScroll)
 					{
-						m_scroll = CenterScroll;
+						m_scroll = centerScroll;
 					}
 				}
 				else
 				{
 					// move scroll to left or backward
 					m_scroll -= (int)(difEndTime * G.m_game.m_elapsed);
-					if (m_scroll < CenterScroll)
+					if (m_scroll < centerScroll)
 					{
-						m_scroll = CenterScroll;
+						m_scroll = centerScroll;
 					}
 				}
 			}
@@ -1109,7 +1109,7 @@ public class Scene
 				{
 				case Delay.EVENT:
 					// call the scene event again to continue the code after the wait command
-					CallEvents(14, delays[i].m_name, String.Empty);
+					CallEvents(UserEvent.DELAY, delays[i].m_name, String.Empty);
 					break;
 				case Delay.GOAL:
 					// update goal state
@@ -1396,7 +1396,7 @@ public class SceneCell
 	public sbyte m_linkUseLabel_dir;
 
 	// walk animations
-	public bool[] m_walkAnimDirs = new bool[8];
+	public bool[] m_walkAnimDirs = new bool[AnimDir.COUNT];
 
 	public SceneCell()
 	{
