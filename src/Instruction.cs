@@ -1725,8 +1725,7 @@ public class Instruction
         if (sceneObj == null || sceneObj.m_message != null)
 			return false;
 
-		// Direction indices used here: 0 left, 1 right, 2 front, 3 back.
-		sceneObj.SetCurDir(0);
+		sceneObj.SetCurDir(AnimDir.LEFT);
 
 		return true;
 	}
@@ -1744,7 +1743,7 @@ public class Instruction
         if (sceneObj == null || sceneObj.m_message != null)
 			return false;
 
-		sceneObj.SetCurDir(1);
+		sceneObj.SetCurDir(AnimDir.RIGHT);
 
 		return true;
 	}
@@ -1762,7 +1761,7 @@ public class Instruction
         if (sceneObj == null || sceneObj.m_message != null)
 			return false;
 
-		sceneObj.SetCurDir(2);
+		sceneObj.SetCurDir(AnimDir.FRONT);
 
 		return true;
 	}
@@ -1780,7 +1779,7 @@ public class Instruction
         if (sceneObj == null || sceneObj.m_message != null)
 			return false;
 
-		sceneObj.SetCurDir(3);
+		sceneObj.SetCurDir(AnimDir.BACK);
 
 		return true;
 	}
