@@ -13,9 +13,9 @@ public class Script
 		int count = 0;
 		// Record layout is a short instruction count, then per instruction two goto shorts, a
 		// command byte, two strings and six short-prefixed string lists.
-		int num = asset.ReadShort();
-		m_instructions = new Instruction[num];
-		for (int i = 0; i < num; i++)
+		int instructionCount = asset.ReadShort();
+		m_instructions = new Instruction[instructionCount];
+		for (int i = 0; i < instructionCount; i++)
 		{
 			m_instructions[i] = new Instruction();
 			m_instructions[i].m_script = this;
@@ -34,63 +34,63 @@ public class Script
 			}
 			count = asset.ReadShort();
 			m_instructions[i].m_paramObjects = new string[count];
-			for (int k = 0; k < count; k++)
+			for (int j = 0; j < count; j++)
 			{
-				m_instructions[i].m_paramObjects[k] = asset.ReadString();
+				m_instructions[i].m_paramObjects[j] = asset.ReadString();
 			}
 			count = asset.ReadShort();
 			m_instructions[i].m_paramDialogs = new string[count];
-			for (int l = 0; l < count; l++)
+			for (int j = 0; j < count; j++)
 			{
-				m_instructions[i].m_paramDialogs[l] = asset.ReadString();
+				m_instructions[i].m_paramDialogs[j] = asset.ReadString();
 			}
 			count = asset.ReadShort();
 			m_instructions[i].m_paramPlayers = new string[count];
-			for (int m = 0; m < count; m++)
+			for (int j = 0; j < count; j++)
 			{
-				m_instructions[i].m_paramPlayers[m] = asset.ReadString();
+				m_instructions[i].m_paramPlayers[j] = asset.ReadString();
 			}
 			count = asset.ReadShort();
 			m_instructions[i].m_paramShaders = new string[count];
-			for (int n = 0; n < count; n++)
+			for (int j = 0; j < count; j++)
 			{
-				m_instructions[i].m_paramShaders[n] = asset.ReadString();
+				m_instructions[i].m_paramShaders[j] = asset.ReadString();
 			}
 			count = asset.ReadShort();
 			m_instructions[i].m_paramItems = new string[count];
-			for (int num2 = 0; num2 < count; num2++)
+			for (int j = 0; j < count; j++)
 			{
-				m_instructions[i].m_paramItems[num2] = asset.ReadString();
+				m_instructions[i].m_paramItems[j] = asset.ReadString();
 			}
 		}
 	}
 
 	public int Run()
 	{
-		int num = 0;
+		int index = 0;
 		// Running past the last index ends the script with result 0, so a goto beyond the array
 		// acts as a plain exit.
-		while (num < m_instructions.Length)
+		while (index < m_instructions.Length)
 		{
-			Instruction instruction = m_instructions[num];
+			Instruction instruction = m_instructions[index];
 			switch (instruction.m_command)
 			{
 			case Instruction.COMMAND.END:
 			case Instruction.COMMAND.ELSE:
-				num = instruction.m_secondGoto;
+				index = instruction.m_secondGoto;
 				break;
 			case Instruction.COMMAND.IF:
 			case Instruction.COMMAND.ELSEIF:
 				// A true condition goes to the first goto and false to the second; the NOT
 				// variants swap these targets.
-				num = ((!instruction.Run()) ? instruction.m_secondGoto : instruction.m_firstGoto);
+				index = instruction.Run() ? instruction.m_firstGoto : instruction.m_secondGoto;
 				break;
 			case Instruction.COMMAND.IFNOT:
 			case Instruction.COMMAND.ELSEIFNOT:
-				num = ((!instruction.Run()) ? instruction.m_firstGoto : instruction.m_secondGoto);
+				index = instruction.Run() ? instruction.m_secondGoto : instruction.m_firstGoto;
 				break;
 			case Instruction.COMMAND.GOTO:
-				num = instruction.m_firstGoto;
+				index = instruction.m_firstGoto;
 				break;
 			case Instruction.COMMAND.RETURN:
 				// An empty parameter returns 0; any other text must parse as an int, or int.Parse
@@ -99,7 +99,7 @@ public class Script
 			default:
 				// Ordinary commands ignore their result and fall through to the next index.
 				instruction.Run();
-				num++;
+				index++;
 				break;
 			}
 		}
