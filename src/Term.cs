@@ -62,9 +62,9 @@ public class Term
 			}
 
 			// replace with obj title
-			string local = obj.m_title.Get();
-			text = text.Substring(0, start) + local + text.Substring(end + 1);
-			start += local.Length;
+			string title = obj.m_title.Get();
+			text = text.Substring(0, start) + title + text.Substring(end + 1);
+			start += title.Length;
 		}
 
 		// handle sub values
