@@ -384,8 +384,7 @@ public class Game
 		for (int i = 0; i < m_sounds.Count; i++)
 			m_sounds[i].Stop();
 		m_sceneSong.Stop();
-		m_currentSceneSong = null;
-		m_songVolumeDuration = 0f;
+		StopCurrentSong(0f);
 	}
 
 	// ---- frame --------------------------------------------------------------------------------
